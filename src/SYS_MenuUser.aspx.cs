@@ -126,7 +126,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         e.NewValues["MsgId"] = smf.GetNewID();
         e.NewValues["USER_MEMO"] = smf.ISDBNULLT(e.NewValues["USER_MEMO"]);
         e.NewValues["CREATE_ID"] = Session["LoginUserName"].ToString();
-        e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+        e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
         e.NewValues["TEL1"] = smf.ISDBNULLT(e.NewValues["TEL1"]);
         e.NewValues["TEL2"] = smf.ISDBNULLT(e.NewValues["TEL2"]);
         e.NewValues["EMAIL"] = smf.ISDBNULLT(e.NewValues["EMAIL"]);
@@ -202,7 +202,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         e.NewValues["USER_MEMO"] = "";
         e.NewValues["USER_PREM"] = "";
         e.NewValues["CREATE_ID"] = Session["LoginUserName"].ToString();
-        e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+        e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
         e.NewValues["CANCEL"] = "";
         e.NewValues["TEL1"] = "";
         e.NewValues["TEL2"] = "";
@@ -392,7 +392,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         e.NewValues["IMG"] = smf.ISDBNULLT(e.NewValues["IMG"]);
         e.NewValues["Client_ID"] = smf.ISDBNULLT(e.NewValues["Client_ID"]);
 
-        e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+        e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
 
         DevExpress.Web.ASPxGridView.GridViewDataColumn column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["NO_STORE"];
         var cbp1 = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.Common;
+using System.Linq;
+using MySqlConnector;
+
+namespace dblib
+{
+    /// <summary>
+    ///NEWPMS 資料庫 (連線字串 NEWPMSEntities)
+    ///</summary>
+    public class NEWPMSEntities : IDisposable
+    {
+        MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["NEWPMSEntities"].ConnectionString);
+        List<object> added = new List<object>();
+
+        public IEnumerable<SYS_userdat> SYS_userdat { get { return Entities<SYS_userdat>(); } }
+        public IEnumerable<SYS_usermenu> SYS_usermenu { get { return Entities<SYS_usermenu>(); } }
+        public IEnumerable<LINE_clientdoc> LINE_clientdoc { get { return Entities<LINE_clientdoc>(); } }
+
+        public void AddToSYS_usermenu(SYS_usermenu sYS_usermenu)
+        {
+            added.Add(sYS_usermenu);
+        }
+
+        public int SaveChanges()
+        {
+            foreach (object row in added)
+            {
+                var props = row.GetType().GetProperties();
+                ExecuteStoreCommand(string.Format("insert into {0} ({1}) values ({2})", row.GetType().Name,
+                    string.Join(",", props.Select(p => p.Name)), string.Join(",", props.Select((p, i) => "{" + i + "}"))),
+                    props.Select(p => p.GetValue(row, null)).ToArray());
+            }
+            int count = added.Count;
+            added.Clear();
+            return count;
+        }
+
+        public IEnumerable<int?> SYS_圖像檔更新(string uSER_ID, string iMG)
+        {
+            return ExecuteStoreQuery<int?>("call `SYS_圖像檔更新`({0}, {1})", uSER_ID, iMG);
+        }
+
+        public IEnumerable<T> ExecuteStoreQuery<T>(string commandText, params object[] parameters)
+        {
+            List<T> rows = new List<T>();
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            using (DbCommand cmd = Command(commandText, parameters))
+            using (DbDataReader reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    rows.Add(reader.IsDBNull(0) ? default(T) : (T)Convert.ChangeType(reader.GetValue(0), type));
+                }
+            }
+            return rows;
+        }
+
+        public int ExecuteStoreCommand(string commandText, params object[] parameters)
+        {
+            using (DbCommand cmd = Command(commandText, parameters))
+            {
+                return cmd.ExecuteNonQuery();
+            }
+        }
+
+        DbCommand Command(string commandText, object[] parameters)
+        {
+            if (conn.State != System.Data.ConnectionState.Open)
+            {
+                conn.Open();
+            }
+            MySqlCommand cmd = conn.CreateCommand();
+            cmd.CommandText = string.Format(commandText, parameters.Select((p, i) => (object)("@p" + i)).ToArray());
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                cmd.Parameters.AddWithValue("@p" + i, parameters[i] ?? DBNull.Value);
+            }
+            return cmd;
+        }
+
+        List<T> Entities<T>() where T : new()
+        {
+            List<T> rows = new List<T>();
+            using (DbCommand cmd = Command("select * from " + typeof(T).Name, new object[0]))
+            using (DbDataReader reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    T row = new T();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        var prop = typeof(T).GetProperty(reader.GetName(i));
+                        if (prop != null && !reader.IsDBNull(i))
+                        {
+                            prop.SetValue(row, Convert.ChangeType(reader.GetValue(i), prop.PropertyType), null);
+                        }
+                    }
+                    rows.Add(row);
+                }
+            }
+            return rows;
+        }
+
+        public void Dispose()
+        {
+            conn.Dispose();
+        }
+    }
+
+    public class SYS_userdat
+    {
+        public string MsgId { get; set; }
+        public string USER_ID { get; set; }
+        public string USER_PASSWD { get; set; }
+        public string USER_NAME { get; set; }
+        public string USER_DEPT { get; set; }
+        public string USER_MEMO { get; set; }
+        public short USER_PREM { get; set; }
+        public string CREATE_ID { get; set; }
+        public DateTime CREATE_DT { get; set; }
+        public string NO_STORE { get; set; }
+        public string CANCEL { get; set; }
+        public string TEL1 { get; set; }
+        public string TEL2 { get; set; }
+        public string EMAIL { get; set; }
+        public string IMG { get; set; }
+        public string Client_ID { get; set; }
+    }
+
+    public class SYS_usermenu
+    {
+        public string MsgId { get; set; }
+        public string USER_ID { get; set; }
+        public string PROC_NAME { get; set; }
+        public string PROC_TEXT { get; set; }
+    }
+
+    public class LINE_clientdoc
+    {
+        public string Client_ID { get; set; }
+        public string Client_Secret { get; set; }
+        public string Client_NAME { get; set; }
+        public string REMARK { get; set; }
+        public string CREATE_ID { get; set; }
+        public DateTime CREATE_DT { get; set; }
+    }
+
+    public class cSYS_PROCDAT
+    {
+        public string PROC_NAME { get; set; }
+        public string PROC_TEXT { get; set; }
+        public string SYS_GROUP { get; set; }
+    }
+
+    public class cPOS_NM_STORE
+    {
+        public string MsgId { get; set; }
+        public string NO_STORE { get; set; }
+        public string NM_STORE { get; set; }
+        public string KEY_TEXT { get; set; }
+    }
+}
