@@ -317,14 +317,13 @@ namespace DevExpress.Web.ASPxGridView
             return cell;
         }
 
-        GridViewTemplateContainer AddTemplate(TableCell cell, ITemplate template, string key)
+        void AddTemplate(TableCell cell, ITemplate template, string key)
         {
             GridViewTemplateContainer container = new GridViewTemplateContainer() { ID = "c" + key };
             template.InstantiateIn(container);
             cell.Controls.Add(container);
             container.DataBind();
             cells[key] = container;
-            return container;
         }
 
         protected override void CreateChildControls()
