@@ -15,9 +15,9 @@ namespace dblib
         MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["NEWPMSEntities"].ConnectionString);
         List<object> added = new List<object>();
 
-        public IEnumerable<SYS_userdat> SYS_userdat { get { return Entities<SYS_userdat>(); } }
-        public IEnumerable<SYS_usermenu> SYS_usermenu { get { return Entities<SYS_usermenu>(); } }
-        public IEnumerable<LINE_clientdoc> LINE_clientdoc { get { return Entities<LINE_clientdoc>(); } }
+        public IEnumerable<SYS_userdat> SYS_userdat { get { return ExecuteStoreQuery<SYS_userdat>("select * from SYS_userdat"); } }
+        public IEnumerable<SYS_usermenu> SYS_usermenu { get { return ExecuteStoreQuery<SYS_usermenu>("select * from SYS_usermenu"); } }
+        public IEnumerable<LINE_clientdoc> LINE_clientdoc { get { return ExecuteStoreQuery<LINE_clientdoc>("select * from LINE_clientdoc"); } }
 
         public void AddToSYS_usermenu(SYS_usermenu sYS_usermenu)
         {
@@ -43,6 +43,7 @@ namespace dblib
             return ExecuteStoreQuery<int?>("call `SYS_圖像檔更新`({0}, {1})", uSER_ID, iMG);
         }
 
+        /// <summary>The rows: the first column's value for a simple T, else a T whose properties take the columns of their names.</summary>
         public IEnumerable<T> ExecuteStoreQuery<T>(string commandText, params object[] parameters)
         {
             List<T> rows = new List<T>();
@@ -52,7 +53,21 @@ namespace dblib
             {
                 while (reader.Read())
                 {
-                    rows.Add(reader.IsDBNull(0) ? default(T) : (T)Convert.ChangeType(reader.GetValue(0), type));
+                    if (Type.GetTypeCode(type) != TypeCode.Object)
+                    {
+                        rows.Add(reader.IsDBNull(0) ? default(T) : (T)Convert.ChangeType(reader.GetValue(0), type));
+                        continue;
+                    }
+                    T row = Activator.CreateInstance<T>();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        var prop = type.GetProperty(reader.GetName(i));
+                        if (prop != null && !reader.IsDBNull(i))
+                        {
+                            prop.SetValue(row, Convert.ChangeType(reader.GetValue(i), prop.PropertyType), null);
+                        }
+                    }
+                    rows.Add(row);
                 }
             }
             return rows;
@@ -79,29 +94,6 @@ namespace dblib
                 cmd.Parameters.AddWithValue("@p" + i, parameters[i] ?? DBNull.Value);
             }
             return cmd;
-        }
-
-        List<T> Entities<T>() where T : new()
-        {
-            List<T> rows = new List<T>();
-            using (DbCommand cmd = Command("select * from " + typeof(T).Name, new object[0]))
-            using (DbDataReader reader = cmd.ExecuteReader())
-            {
-                while (reader.Read())
-                {
-                    T row = new T();
-                    for (int i = 0; i < reader.FieldCount; i++)
-                    {
-                        var prop = typeof(T).GetProperty(reader.GetName(i));
-                        if (prop != null && !reader.IsDBNull(i))
-                        {
-                            prop.SetValue(row, Convert.ChangeType(reader.GetValue(i), prop.PropertyType), null);
-                        }
-                    }
-                    rows.Add(row);
-                }
-            }
-            return rows;
         }
 
         public void Dispose()

@@ -57,12 +57,14 @@ namespace mainlib
 
         public dblib.cSYS_PROCDAT GetProcText(string PROC_NAME)
         {
-            return new dblib.cSYS_PROCDAT()
+            using (dblib.NEWPMSEntities pms = new dblib.NEWPMSEntities())
             {
-                PROC_NAME = PROC_NAME,
-                PROC_TEXT = Query("select PROC_TEXT from SYS_procdat where PROC_NAME = {0}", PROC_NAME),
-                SYS_GROUP = Query("select SYS_GROUP from SYS_procdat where PROC_NAME = {0}", PROC_NAME)
-            };
+                dblib.cSYS_PROCDAT proc = pms.ExecuteStoreQuery<dblib.cSYS_PROCDAT>(
+                    "select ifnull(PROC_TEXT, '') PROC_TEXT, ifnull(SYS_GROUP, '') SYS_GROUP from SYS_procdat where PROC_NAME = {0}", PROC_NAME).FirstOrDefault()
+                    ?? new dblib.cSYS_PROCDAT() { PROC_TEXT = "", SYS_GROUP = "" };
+                proc.PROC_NAME = PROC_NAME;
+                return proc;
+            }
         }
 
         public void SYS_MENUUPD2(string USER_ID)
