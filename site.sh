@@ -30,7 +30,7 @@ http {
 }
 CONF
 cd "$root"
-MONO_IOMAP=all fastcgi-mono-server4 --socket=tcp:127.0.0.1:$((port + 1000)) --root="$root" --applications=/:"$root" &
+fastcgi-mono-server4 --socket=tcp:127.0.0.1:$((port + 1000)) --root="$root" --applications=/:"$root" &
 nginx -c "$run/nginx.conf" &
 echo "site: http://127.0.0.1:$port/Login.aspx"
 wait

@@ -182,6 +182,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         if (pwd_md5.Length == 0)
         {
             showAlert("產生驗證碼錯誤。");
+            e.Cancel = true;
             return;
         }
         e.NewValues["USER_PASSWD"] = pwd_md5;
@@ -422,6 +423,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
             if (md5_pwd.Length == 0)
             {
                 showAlert("產生驗證碼錯誤。");
+                e.Cancel = true;
                 return;
             }
             e.NewValues["USER_PASSWD"] = md5_pwd;
@@ -703,7 +705,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
             DevExpress.Web.ASPxGridView.ASPxGridView masterView = this.FindControl<DevExpress.Web.ASPxGridView.ASPxGridView>("ASPxGridView1");
             try
             {
-                smf.SYS_MENUUPD2(masterView.GetRowValues(masterView.FocusedRowIndex, "USER_ID").ToString());
+                smf.SYS_MENUUPD2(e.Values["USER_ID"].ToString());
             }
             catch (Exception e1) { e1.ToString(); }
         }
@@ -1025,6 +1027,12 @@ public partial class SYS_MenuUser : System.Web.UI.Page
             else
             {
                 _File= FileUpload1.FileName;
+            }
+            _File = System.IO.Path.GetFileName(_File);
+            if (!new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(System.IO.Path.GetExtension(_File).ToLower()))
+            {
+                showAlert("請上傳圖片檔。");
+                return;
             }
             FileUpload1.SaveAs(_strSavePath + _File);
             

@@ -536,10 +536,17 @@ namespace DevExpress.Web.ASPxGridView
                 case "DELETE":
                     FocusedRowIndex = visibleIndex;
                     OrderedDictionary keys = new OrderedDictionary() { { KeyFieldName, GetRowValues(visibleIndex, KeyFieldName) } };
-                    View.Delete(keys, null, (affected, ex) => false);
+                    OrderedDictionary values = new OrderedDictionary();
+                    foreach (GridViewDataColumn column in Columns.OfType<GridViewDataColumn>())
+                    {
+                        values[column.FieldName] = GetRowValues(visibleIndex, column.FieldName);
+                    }
+                    View.Delete(keys, values, (affected, ex) => false);
+                    // The rows are read again after the change, so the focused index may now name another row.
+                    DataBind();
                     if (RowDeleted != null)
                     {
-                        RowDeleted(this, new ASPxDataDeletedEventArgs(keys));
+                        RowDeleted(this, new ASPxDataDeletedEventArgs(keys, values));
                     }
                     EditingRowIndex = -1;
                     ExpandedRowIndex = -1;

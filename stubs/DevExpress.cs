@@ -92,8 +92,9 @@ namespace DevExpress.Web.Data
 
     public class ASPxDataDeletedEventArgs : EventArgs
     {
-        public ASPxDataDeletedEventArgs(OrderedDictionary keys) { Keys = keys; }
+        public ASPxDataDeletedEventArgs(OrderedDictionary keys, OrderedDictionary values) { Keys = keys; Values = values; }
         public OrderedDictionary Keys { get; }
+        public OrderedDictionary Values { get; }
     }
 
     public class ASPxStartRowEditingEventArgs : CancelEventArgs

@@ -97,6 +97,9 @@ namespace Tests
             Assert.Equal("請先讀取檔案。", browser.Post(new Dictionary<string, string>() { { "btnFileUpload", "上傳" } }).Alert);
             Assert.Equal("請先上傳圖片。", browser.Post(new Dictionary<string, string>() { { "ASPxButton2", "更新" } }).Alert);
 
+            Assert.Equal("請上傳圖片檔。", browser.Post(new Dictionary<string, string>() { { "btnFileUpload", "上傳" } }, file: "notes.txt").Alert);
+            Assert.False(File.Exists(Path.Combine(Site.Root, "src/image/user/notes.txt")));
+
             string saved = Path.Combine(Site.Root, "src/image/user/test-clerk.jpg");
             File.Delete(saved);
             Assert.Equal("上傳成功。", browser.Post(new Dictionary<string, string>() { { "btnFileUpload", "上傳" } }, file: "test-clerk.jpg").Alert);
