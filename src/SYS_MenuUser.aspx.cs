@@ -13,12 +13,12 @@ using System.Web.UI.HtmlControls;
 public partial class SYS_MenuUser : System.Web.UI.Page
 {
     dblib.cSYS_PROCDAT _SYS_PROCDAT = new dblib.cSYS_PROCDAT();
-    int COSNT_FAILURE = 1;
-    int COSNT_SUCCEED = 0;
-    string COSNT_L1 = "1";
-    string COSNT_L2 = "2";
-    string COSNT_L3 = "3";
-    string COSNT_CAPTCHA = "CAPTCHA_KEY_PLACEHOLDER";
+    int CONST_FAILURE = 1;
+    int CONST_SUCCEED = 0;
+    string CONST_L1 = "1";
+    string CONST_L2 = "2";
+    string CONST_L3 = "3";
+    string CONST_CAPTCHA = "CAPTCHA_KEY_PLACEHOLDER";
       
     public T FindControl<T>(string id) where T : System.Web.UI.Control
     {
@@ -100,19 +100,19 @@ public partial class SYS_MenuUser : System.Web.UI.Page
 
     protected void ASPxGridView1_CellEditorInitialize(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewEditorEventArgs e)
     {
-        string FiledName = e.Column.FieldName;
+        string FieldName = e.Column.FieldName;
         mainlib.mainfunc smf = new mainlib.mainfunc();
 
         DevExpress.Web.ASPxGridView.ASPxGridView masterView = sender as DevExpress.Web.ASPxGridView.ASPxGridView;
         if (masterView == null || !masterView.IsNewRowEditing)
         {
-            if (FiledName == "USER_ID")
+            if (FieldName == "USER_ID")
             {
                 e.Editor.ReadOnly = true;
                 e.Editor.BackColor = System.Drawing.Color.LightGray;
             }
         }
-        if (FiledName == "CREATE_ID" || FiledName == "CREATE_DT")
+        if (FieldName == "CREATE_ID" || FieldName == "CREATE_DT")
         {
             e.Editor.ReadOnly = true;
             e.Editor.BackColor = System.Drawing.Color.LightGray;
@@ -133,32 +133,32 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         e.NewValues["IMG"] = smf.ISDBNULLT(e.NewValues["IMG"]);
 
         DevExpress.Web.ASPxGridView.GridViewDataColumn column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["NO_STORE"];
-        var cbp1 = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["NO_STORE"] = cbp1.SelectedItem.Value.ToString();
+        var cbNO_STORE = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
         
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["USER_PREM"];
-        var cbp3 = masterView.FindEditRowCellTemplateControl(column, "cbUSER_PREM") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["USER_PREM"] = cbp3.SelectedItem.Value.ToString();
+        var cbUSER_PREM = masterView.FindEditRowCellTemplateControl(column, "cbUSER_PREM") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["USER_PREM"] = cbUSER_PREM.SelectedItem.Value.ToString();
 
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["CANCEL"];
-        var cbp4 = masterView.FindEditRowCellTemplateControl(column, "cbCANCEL") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["CANCEL"] = cbp4.SelectedItem.Value.ToString();
+        var cbCANCEL = masterView.FindEditRowCellTemplateControl(column, "cbCANCEL") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["CANCEL"] = cbCANCEL.SelectedItem.Value.ToString();
         
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["USER_DEPT"];
-        var cbp6 = masterView.FindEditRowCellTemplateControl(column, "cbUSER_DEPT") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["USER_DEPT"] = cbp6.SelectedItem.Value.ToString();
+        var cbUSER_DEPT = masterView.FindEditRowCellTemplateControl(column, "cbUSER_DEPT") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["USER_DEPT"] = cbUSER_DEPT.SelectedItem.Value.ToString();
 
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["Client_ID"];
-        var cbp7 = masterView.FindEditRowCellTemplateControl(column, "ASPxCheckBoxList1") as DevExpress.Web.ASPxEditors.ASPxCheckBoxList;
-        if (cbp7.Items.Count > 0)
+        var cblClient_ID = masterView.FindEditRowCellTemplateControl(column, "ASPxCheckBoxList1") as DevExpress.Web.ASPxEditors.ASPxCheckBoxList;
+        if (cblClient_ID.Items.Count > 0)
         {
             string Checkvalue = string.Empty;
         
-            for (int i = 0; i < cbp7.Items.Count; i++)
+            for (int i = 0; i < cblClient_ID.Items.Count; i++)
             {
-                if (cbp7.Items[i].Selected)
+                if (cblClient_ID.Items[i].Selected)
                 {
-                    Checkvalue += string.Format("{0},", cbp7.Items[i].Value);
+                    Checkvalue += string.Format("{0},", cblClient_ID.Items[i].Value);
                 }
             }
             if (Checkvalue.Length > 0)
@@ -176,7 +176,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         }
 
         mainlib.WcfCAPTCHA md5 = new mainlib.WcfCAPTCHA();
-        md5.PUBLICKEY = COSNT_CAPTCHA;
+        md5.PUBLICKEY = CONST_CAPTCHA;
         md5.MIXKEY = e.NewValues["USER_PASSWD"].ToString();
         string pwd_md5 = smf.GetCAPTCHA(md5);
         if (pwd_md5.Length == 0)
@@ -212,54 +212,54 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         e.NewValues["Client_ID"] = "";
 
         DevExpress.Web.ASPxGridView.GridViewDataColumn column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["NO_STORE"];
-        var cbp1 = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        cbp1.SelectedIndex = 0;
-        e.NewValues["NO_STORE"] = cbp1.SelectedItem.Value.ToString();
+        var cbNO_STORE = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        cbNO_STORE.SelectedIndex = 0;
+        e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
         
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["USER_PREM"];
-        var cbp3 = masterView.FindEditRowCellTemplateControl(column, "cbUSER_PREM") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        cbp3.SelectedIndex = 0;
-        e.NewValues["USER_PREM"] = cbp3.SelectedItem.Value.ToString();
+        var cbUSER_PREM = masterView.FindEditRowCellTemplateControl(column, "cbUSER_PREM") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        cbUSER_PREM.SelectedIndex = 0;
+        e.NewValues["USER_PREM"] = cbUSER_PREM.SelectedItem.Value.ToString();
 
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["CANCEL"];
-        var cbp4 = masterView.FindEditRowCellTemplateControl(column, "cbCANCEL") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        cbp4.SelectedIndex = 0;
-        e.NewValues["CANCEL"] = cbp4.SelectedItem.Value.ToString();
+        var cbCANCEL = masterView.FindEditRowCellTemplateControl(column, "cbCANCEL") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        cbCANCEL.SelectedIndex = 0;
+        e.NewValues["CANCEL"] = cbCANCEL.SelectedItem.Value.ToString();
         
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["USER_DEPT"];
-        var cbp6 = masterView.FindEditRowCellTemplateControl(column, "cbUSER_DEPT") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        cbp6.SelectedIndex = 0;
-        e.NewValues["USER_DEPT"] = cbp6.SelectedItem.Value.ToString();
+        var cbUSER_DEPT = masterView.FindEditRowCellTemplateControl(column, "cbUSER_DEPT") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        cbUSER_DEPT.SelectedIndex = 0;
+        e.NewValues["USER_DEPT"] = cbUSER_DEPT.SelectedItem.Value.ToString();
     }
     protected void ASPxGridView1_RowValidating(object sender, DevExpress.Web.Data.ASPxDataValidationEventArgs e)
     {
-        mainlib.mainfunc dm = new mainlib.mainfunc();
+        mainlib.mainfunc smf = new mainlib.mainfunc();
 
         bool isError = false;
-        string ErroText = "";
+        string ErrorText = "";
 
         if (ASPxGridView1.IsNewRowEditing)
         {
-            if (dm.ISDBNULLT(e.NewValues["USER_ID"]).Length == 0 ||
-                dm.ISDBNULLT(e.NewValues["USER_PASSWD"]).Length == 0 ||
-                dm.ISDBNULLT(e.NewValues["USER_NAME"]).Length == 0)
+            if (smf.ISDBNULLT(e.NewValues["USER_ID"]).Length == 0 ||
+                smf.ISDBNULLT(e.NewValues["USER_PASSWD"]).Length == 0 ||
+                smf.ISDBNULLT(e.NewValues["USER_NAME"]).Length == 0)
             {
-                if (dm.ISDBNULLT(e.NewValues["USER_ID"]).Length == 0)
+                if (smf.ISDBNULLT(e.NewValues["USER_ID"]).Length == 0)
                 {
                     AddError(e.Errors, ASPxGridView1.Columns["USER_ID"], "請輸入帳號");
-                    ErroText += "(帳號)";
+                    ErrorText += "(帳號)";
                     isError = true;
                 }
-                if (dm.ISDBNULLT(e.NewValues["USER_PASSWD"]).Length == 0)
+                if (smf.ISDBNULLT(e.NewValues["USER_PASSWD"]).Length == 0)
                 {
                     AddError(e.Errors, ASPxGridView1.Columns["USER_PASSWD"], "請輸入密碼");
-                    ErroText += "(密碼)";
+                    ErrorText += "(密碼)";
                     isError = true;
                 }
-                if (dm.ISDBNULLT(e.NewValues["USER_NAME"]).Length == 0)
+                if (smf.ISDBNULLT(e.NewValues["USER_NAME"]).Length == 0)
                 {
                     AddError(e.Errors, ASPxGridView1.Columns["USER_NAME"], "請輸入名稱");
-                    ErroText += "(名稱)";
+                    ErrorText += "(名稱)";
                     isError = true;
                 }
             }
@@ -272,12 +272,12 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                         dblib.SYS_userdat pSYS = new dblib.SYS_userdat()
                         {
                             MsgId = "",
-                            USER_ID = dm.ISDBNULLT(e.NewValues["USER_ID"]),
+                            USER_ID = smf.ISDBNULLT(e.NewValues["USER_ID"]),
                             USER_PASSWD = "",
                             USER_NAME = "",
                             USER_DEPT = "",
                             USER_MEMO = "",
-                            USER_PREM = Convert.ToInt16(COSNT_L1),
+                            USER_PREM = Convert.ToInt16(CONST_L1),
                             CREATE_ID = "",
                             CREATE_DT = DateTime.Now,
                             NO_STORE = "",
@@ -296,29 +296,29 @@ public partial class SYS_MenuUser : System.Web.UI.Page
 
                         foreach (var v in q)
                         {
-                            pSYS.MsgId = dm.ISDBNULLT(v.MsgId);
-                            pSYS.USER_ID = dm.ISDBNULLT(v.USER_ID);
-                            pSYS.USER_PASSWD = dm.ISDBNULLT(v.USER_PASSWD);
-                            pSYS.USER_NAME = dm.ISDBNULLT(v.USER_NAME);
-                            pSYS.USER_DEPT = dm.ISDBNULLT(v.USER_DEPT);
-                            pSYS.USER_MEMO = dm.ISDBNULLT(v.USER_MEMO);
+                            pSYS.MsgId = smf.ISDBNULLT(v.MsgId);
+                            pSYS.USER_ID = smf.ISDBNULLT(v.USER_ID);
+                            pSYS.USER_PASSWD = smf.ISDBNULLT(v.USER_PASSWD);
+                            pSYS.USER_NAME = smf.ISDBNULLT(v.USER_NAME);
+                            pSYS.USER_DEPT = smf.ISDBNULLT(v.USER_DEPT);
+                            pSYS.USER_MEMO = smf.ISDBNULLT(v.USER_MEMO);
                             pSYS.USER_PREM = Convert.ToInt16(v.USER_PREM);
-                            pSYS.CREATE_ID = dm.ISDBNULLT(v.CREATE_ID);
+                            pSYS.CREATE_ID = smf.ISDBNULLT(v.CREATE_ID);
                             pSYS.CREATE_DT = Convert.ToDateTime(v.CREATE_DT);
-                            pSYS.NO_STORE = dm.ISDBNULLT(v.NO_STORE);
-                            pSYS.CANCEL = dm.ISDBNULLT(v.CANCEL);
-                            pSYS.TEL1 = dm.ISDBNULLT(v.TEL1);
-                            pSYS.TEL2 = dm.ISDBNULLT(v.TEL2);
-                            pSYS.EMAIL = dm.ISDBNULLT(v.EMAIL);
-                            pSYS.IMG = dm.ISDBNULLT(v.IMG);
-                            pSYS.Client_ID = dm.ISDBNULLT(v.Client_ID);
+                            pSYS.NO_STORE = smf.ISDBNULLT(v.NO_STORE);
+                            pSYS.CANCEL = smf.ISDBNULLT(v.CANCEL);
+                            pSYS.TEL1 = smf.ISDBNULLT(v.TEL1);
+                            pSYS.TEL2 = smf.ISDBNULLT(v.TEL2);
+                            pSYS.EMAIL = smf.ISDBNULLT(v.EMAIL);
+                            pSYS.IMG = smf.ISDBNULLT(v.IMG);
+                            pSYS.Client_ID = smf.ISDBNULLT(v.Client_ID);
                             
                             totRec += 1;
                         }
                         if (totRec > 0)
                         {
                             AddError(e.Errors, ASPxGridView1.Columns["USER_ID"], string.Format("帳號{0}已存在", e.NewValues["USER_ID"].ToString()));
-                            ErroText += "(帳號)";
+                            ErrorText += "(帳號)";
                             isError = true;
                         }
                     }
@@ -331,16 +331,16 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         }
         else
         {
-            if (dm.ISDBNULLT(e.NewValues["USER_PASSWD"]).Length == 0)
+            if (smf.ISDBNULLT(e.NewValues["USER_PASSWD"]).Length == 0)
             {
                 AddError(e.Errors, ASPxGridView1.Columns["USER_PASSWD"], "請輸入密碼");
-                ErroText += "(密碼)";
+                ErrorText += "(密碼)";
                 isError = true;
             }
-            if (dm.ISDBNULLT(e.NewValues["USER_NAME"]).Length == 0)
+            if (smf.ISDBNULLT(e.NewValues["USER_NAME"]).Length == 0)
             {
                 AddError(e.Errors, ASPxGridView1.Columns["USER_NAME"], "請輸入名稱");
-                ErroText += "(名稱)";
+                ErrorText += "(名稱)";
                 isError = true;
             }
         }
@@ -348,11 +348,11 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         {
             if (ASPxGridView1.IsNewRowEditing)
             {
-                e.RowError = "新增錯誤" + ErroText;
+                e.RowError = "新增錯誤" + ErrorText;
             }
             else
             {
-                e.RowError = "修改錯誤" + ErroText;
+                e.RowError = "修改錯誤" + ErrorText;
             }
 
             DevExpress.Web.ASPxGridView.GridViewDataColumn column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)ASPxGridView1.Columns["USER_PASSWD"];
@@ -396,20 +396,20 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         e.NewValues["CREATE_DT"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
 
         DevExpress.Web.ASPxGridView.GridViewDataColumn column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["NO_STORE"];
-        var cbp1 = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["NO_STORE"] = cbp1.SelectedItem.Value.ToString();
+        var cbNO_STORE = masterView.FindEditRowCellTemplateControl(column, "cbNO_STORE") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
         
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["USER_PREM"];
-        var cbp3 = masterView.FindEditRowCellTemplateControl(column, "cbUSER_PREM") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["USER_PREM"] = cbp3.SelectedItem.Value.ToString();
+        var cbUSER_PREM = masterView.FindEditRowCellTemplateControl(column, "cbUSER_PREM") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["USER_PREM"] = cbUSER_PREM.SelectedItem.Value.ToString();
 
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["CANCEL"];
-        var cbp4 = masterView.FindEditRowCellTemplateControl(column, "cbCANCEL") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["CANCEL"] = cbp4.SelectedItem.Value.ToString();
+        var cbCANCEL = masterView.FindEditRowCellTemplateControl(column, "cbCANCEL") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["CANCEL"] = cbCANCEL.SelectedItem.Value.ToString();
         
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["USER_DEPT"];
-        var cbp6 = masterView.FindEditRowCellTemplateControl(column, "cbUSER_DEPT") as DevExpress.Web.ASPxEditors.ASPxComboBox;
-        e.NewValues["USER_DEPT"] = cbp6.SelectedItem.Value.ToString();
+        var cbUSER_DEPT = masterView.FindEditRowCellTemplateControl(column, "cbUSER_DEPT") as DevExpress.Web.ASPxEditors.ASPxComboBox;
+        e.NewValues["USER_DEPT"] = cbUSER_DEPT.SelectedItem.Value.ToString();
 
         string b_pwd = masterView.GetRowValues(masterView.FocusedRowIndex, "USER_PASSWD").ToString();
         string v_pwd = e.NewValues["USER_PASSWD"].ToString();
@@ -417,7 +417,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         if (v_pwd != b_pwd)
         {
             mainlib.WcfCAPTCHA md5 = new mainlib.WcfCAPTCHA();
-            md5.PUBLICKEY = COSNT_CAPTCHA;
+            md5.PUBLICKEY = CONST_CAPTCHA;
             md5.MIXKEY = e.NewValues["USER_PASSWD"].ToString();
             string md5_pwd = smf.GetCAPTCHA(md5);
             if (md5_pwd.Length == 0)
@@ -430,20 +430,20 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         }
 
         DevExpress.Web.ASPxGridView.GridViewDataColumn column2 = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["IMG"];
-        var cbp13 = masterView.FindEditRowCellTemplateControl(column2, "ASPxHyperLink2") as DevExpress.Web.ASPxEditors.ASPxHyperLink;
-        e.NewValues["IMG"] = cbp13.Text;
+        var linkIMG = masterView.FindEditRowCellTemplateControl(column2, "ASPxHyperLink2") as DevExpress.Web.ASPxEditors.ASPxHyperLink;
+        e.NewValues["IMG"] = linkIMG.Text;
 
         column = (DevExpress.Web.ASPxGridView.GridViewDataColumn)masterView.Columns["Client_ID"];
-        var cbp14 = masterView.FindEditRowCellTemplateControl(column, "ASPxCheckBoxList1") as DevExpress.Web.ASPxEditors.ASPxCheckBoxList;
-        if (cbp14.Items.Count > 0)
+        var cblClient_ID = masterView.FindEditRowCellTemplateControl(column, "ASPxCheckBoxList1") as DevExpress.Web.ASPxEditors.ASPxCheckBoxList;
+        if (cblClient_ID.Items.Count > 0)
         {
             string Checkvalue = string.Empty;
 
-            for (int i = 0; i < cbp14.Items.Count; i++)
+            for (int i = 0; i < cblClient_ID.Items.Count; i++)
             {
-                if (cbp14.Items[i].Selected)
+                if (cblClient_ID.Items[i].Selected)
                 {
-                    Checkvalue += string.Format("{0},", cbp14.Items[i].Value);
+                    Checkvalue += string.Format("{0},", cblClient_ID.Items[i].Value);
                 }
             }
             if (Checkvalue.Length > 0)
@@ -853,7 +853,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         dblib.NEWPMSEntities pms = new dblib.NEWPMSEntities();
         using (pms)
         {
-            string retid = COSNT_FAILURE.ToString();
+            string retid = CONST_FAILURE.ToString();
             try
             {
                 var q = pms.SYS_圖像檔更新(USER_ID, ASPxTextBox4.Text).Select(a => new { RESULT = a });
@@ -862,7 +862,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                     int RESULT = v.RESULT.Value;
                     retid = RESULT.ToString();
                 }
-                if (Convert.ToInt32(retid) == COSNT_SUCCEED)
+                if (Convert.ToInt32(retid) == CONST_SUCCEED)
                 {
                     dblib.SYS_userdat pSYS = new dblib.SYS_userdat()
                     {
@@ -872,7 +872,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                         USER_NAME = "",
                         USER_DEPT = "",
                         USER_MEMO = "",
-                        USER_PREM = Convert.ToInt16(COSNT_L1),
+                        USER_PREM = Convert.ToInt16(CONST_L1),
                         TEL1 = "",
                         TEL2 = "",
                         EMAIL = "",
@@ -948,7 +948,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
             USER_NAME = "",
             USER_DEPT = "",
             USER_MEMO = "",
-            USER_PREM = Convert.ToInt16(COSNT_L1),
+            USER_PREM = Convert.ToInt16(CONST_L1),
             TEL1 = "",
             TEL2 = "",
             EMAIL = "",
