@@ -101,7 +101,6 @@ public partial class SYS_MenuUser : System.Web.UI.Page
     protected void ASPxGridView1_CellEditorInitialize(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewEditorEventArgs e)
     {
         string FieldName = e.Column.FieldName;
-        mainlib.mainfunc smf = new mainlib.mainfunc();
 
         DevExpress.Web.ASPxGridView.ASPxGridView masterView = sender as DevExpress.Web.ASPxGridView.ASPxGridView;
         if (masterView == null || !masterView.IsNewRowEditing)
@@ -302,7 +301,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                             pSYS.USER_NAME = smf.ISDBNULLT(v.USER_NAME);
                             pSYS.USER_DEPT = smf.ISDBNULLT(v.USER_DEPT);
                             pSYS.USER_MEMO = smf.ISDBNULLT(v.USER_MEMO);
-                            pSYS.USER_PREM = Convert.ToInt16(v.USER_PREM);
+                            pSYS.USER_PREM = v.USER_PREM;
                             pSYS.CREATE_ID = smf.ISDBNULLT(v.CREATE_ID);
                             pSYS.CREATE_DT = Convert.ToDateTime(v.CREATE_DT);
                             pSYS.NO_STORE = smf.ISDBNULLT(v.NO_STORE);
@@ -702,7 +701,6 @@ public partial class SYS_MenuUser : System.Web.UI.Page
         using (dblib.NEWPMSEntities pms = new dblib.NEWPMSEntities())
         {
             mainlib.mainfunc smf = new mainlib.mainfunc();
-            DevExpress.Web.ASPxGridView.ASPxGridView masterView = this.FindControl<DevExpress.Web.ASPxGridView.ASPxGridView>("ASPxGridView1");
             try
             {
                 smf.SYS_MENUUPD2(e.Values["USER_ID"].ToString());
@@ -751,13 +749,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                 }
                 pSYS.PROC_NAME = cb.Text;
 
-                dblib.cSYS_PROCDAT cSYS = new dblib.cSYS_PROCDAT()
-                {
-                    PROC_NAME = "",
-                    PROC_TEXT = "",
-                    SYS_GROUP = ""
-                };
-                cSYS = smf.GetProcText(cb.Text);
+                dblib.cSYS_PROCDAT cSYS = smf.GetProcText(cb.Text);
                 pSYS.PROC_TEXT = cSYS.PROC_TEXT;
 
                 if (smf.CheckUserMenu(pSYS.USER_ID, pSYS.PROC_NAME) > 0)
@@ -859,8 +851,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                 var q = pms.SYS_圖像檔更新(USER_ID, ASPxTextBox4.Text).Select(a => new { RESULT = a });
                 foreach (var v in q)
                 {
-                    int RESULT = v.RESULT.Value;
-                    retid = RESULT.ToString();
+                    retid = v.RESULT.Value.ToString();
                 }
                 if (Convert.ToInt32(retid) == CONST_SUCCEED)
                 {
@@ -1006,18 +997,13 @@ public partial class SYS_MenuUser : System.Web.UI.Page
     }
     protected void btnFileUpload_Click(object sender, EventArgs e)
     {
-        mainlib.mainfunc smf = new mainlib.mainfunc();
-
-        DevExpress.Web.ASPxGridView.ASPxGridView masterView = this.FindControl<DevExpress.Web.ASPxGridView.ASPxGridView>("ASPxGridView1");
-
         DevExpress.Web.ASPxPopupControl.ASPxPopupControl Popup = this.FindControl<DevExpress.Web.ASPxPopupControl.ASPxPopupControl>("ASPxPopupControl1");
         FileUpload MyFileUpload = FindControl<FileUpload>(Popup, "FileUpload1");
         System.Web.HttpBrowserCapabilities browser = Request.Browser;
-        string Brow = browser.Browser.ToString();
+        string Brow = browser.Browser;
         if (MyFileUpload.HasFile)
         {
             string SavePath = System.Web.Configuration.WebConfigurationManager.AppSettings["USERPATH"];
-            string _strSavePath = SavePath;
             string _File = string.Empty;
 
             if (Brow.Equals("Firefox") || Brow.Equals("Chrome"))
@@ -1034,7 +1020,7 @@ public partial class SYS_MenuUser : System.Web.UI.Page
                 showAlert("請上傳圖片檔。");
                 return;
             }
-            FileUpload1.SaveAs(_strSavePath + _File);
+            FileUpload1.SaveAs(SavePath + _File);
             
             DevExpress.Web.ASPxEditors.ASPxTextBox TXF = FindControl<DevExpress.Web.ASPxEditors.ASPxTextBox>(Popup, "ASPxTextBox4");
             TXF.Text = _File;
