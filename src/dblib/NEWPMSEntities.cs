@@ -19,9 +19,9 @@ namespace dblib
         public IEnumerable<SYS_usermenu> SYS_usermenu { get { return ExecuteStoreQuery<SYS_usermenu>("select * from SYS_usermenu"); } }
         public IEnumerable<LINE_clientdoc> LINE_clientdoc { get { return ExecuteStoreQuery<LINE_clientdoc>("select * from LINE_clientdoc"); } }
 
-        public void AddToSYS_usermenu(SYS_usermenu sYS_usermenu)
+        public void AddToSYS_usermenu(SYS_usermenu menu)
         {
-            added.Add(sYS_usermenu);
+            added.Add(menu);
         }
 
         public int SaveChanges()
@@ -38,9 +38,9 @@ namespace dblib
             return count;
         }
 
-        public IEnumerable<int?> SYS_圖像檔更新(string uSER_ID, string iMG)
+        public IEnumerable<int?> SYS_圖像檔更新(string USER_ID, string IMG)
         {
-            return ExecuteStoreQuery<int?>("call `SYS_圖像檔更新`({0}, {1})", uSER_ID, iMG);
+            return ExecuteStoreQuery<int?>("call `SYS_圖像檔更新`({0}, {1})", USER_ID, IMG);
         }
 
         /// <summary>The rows: the first column's value for a simple T, else a T whose properties take the columns of their names.</summary>
